@@ -91,7 +91,7 @@ namespace Radialcolors.Tests
             Surface dst = Render(props => props[PropertyNames.Ratio].Value = 1d);
 
             Assert.Equal(ColorBgra.FromBgra(10, 50, 200, 255), dst[4, 4]); // the centre: every curve at 0
-            Assert.Equal(ColorBgra.FromBgra(16, 12, 1, 255), dst[4, 2]);
+            Assert.Equal(ColorBgra.FromBgra(16, 2, 54, 255), dst[6, 3]);
             Assert.Equal(ColorBgra.FromBgra(18, 94, 255, 255), dst[4, 5]); // red clamped to 255
         }
 
