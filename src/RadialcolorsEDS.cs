@@ -304,22 +304,22 @@ namespace RadialcolorsEffect
         protected override void OnSetRenderInfo(PropertyBasedEffectConfigToken newToken,
                                                                     RenderArgs dstArgs, RenderArgs srcArgs)
         {
-            vX = (double)newToken.GetProperty<DoubleProperty>(PropertyNames.XFact).Value;
-            vY = (double)newToken.GetProperty<DoubleProperty>(PropertyNames.YFact).Value;      
+            vX = newToken.GetProperty<DoubleProperty>(PropertyNames.XFact).Value;
+            vY = newToken.GetProperty<DoubleProperty>(PropertyNames.YFact).Value;      
 
-            vR = (int)newToken.GetProperty<Int32Property>(PropertyNames.LevelR).Value;
-            vA = (double)newToken.GetProperty<DoubleProperty>(PropertyNames.Angle).Value * Math.PI / 180;
-            vG = (int)newToken.GetProperty<Int32Property>(PropertyNames.LevelG).Value;
-            vB = (int)newToken.GetProperty<Int32Property>(PropertyNames.LevelB).Value;
+            vR = newToken.GetProperty<Int32Property>(PropertyNames.LevelR).Value;
+            vA = newToken.GetProperty<DoubleProperty>(PropertyNames.Angle).Value * Math.PI / 180;
+            vG = newToken.GetProperty<Int32Property>(PropertyNames.LevelG).Value;
+            vB = newToken.GetProperty<Int32Property>(PropertyNames.LevelB).Value;
 
             vfR = (int)newToken.GetProperty<StaticListChoiceProperty>(PropertyNames.ChoiceR).Value;
             vfG = (int)newToken.GetProperty<StaticListChoiceProperty>(PropertyNames.ChoiceG).Value;
             vfB = (int)newToken.GetProperty<StaticListChoiceProperty>(PropertyNames.ChoiceB).Value;
-            vQ = (int)newToken.GetProperty<Int32Property>(PropertyNames.NbRays).Value;
+            vQ = newToken.GetProperty<Int32Property>(PropertyNames.NbRays).Value;
 
            
-            vK = (double)newToken.GetProperty<DoubleProperty>(PropertyNames.Ratio).Value;
-            vL = (double)newToken.GetProperty<DoubleProperty>(PropertyNames.LinesLev).Value;
+            vK = newToken.GetProperty<DoubleProperty>(PropertyNames.Ratio).Value;
+            vL = newToken.GetProperty<DoubleProperty>(PropertyNames.LinesLev).Value;
             
             lines = newToken.GetProperty<BooleanProperty>(PropertyNames.Lines).Value;
             offset = newToken.GetProperty<DoubleVectorProperty>(PropertyNames.Offset).Value;
@@ -360,7 +360,7 @@ namespace RadialcolorsEffect
             int ValR, ValG, ValB;
            
 
-            if (vK != 0) r = (double)r / vK;
+            if (vK != 0) r = r / vK;
             t = t * vQ;
 
             int R = vR;
@@ -368,7 +368,7 @@ namespace RadialcolorsEffect
             int B = vB;
             int Opacity = 255;
 
-            double SpirVal = (double)vL / 200 + 0.5;
+            double SpirVal = vL / 200 + 0.5;
             double angT = Math.Sin(t + vA); // Angle : vA
             double Radius = Math.Sin(r + vA);
             double Cross1 = Math.Sin(r + t + vA);
