@@ -374,56 +374,56 @@ namespace RadialcolorsEffect
             double Cross1 = Math.Sin(r + t + vA);
             double Cross2 = Math.Sin(r - t + vA);
 
-            bool rr = true, bb = true, gg = true, kk = true;
+            bool inRays = true, inCircles = true, inTwistL = true, inTwistR = true;
 
             if (SpirVal > 0)
             {
-                rr = false; bb = false; gg = false; kk = false;
+                inRays = false; inCircles = false; inTwistL = false; inTwistR = false;
 
-                if (Math.Abs(Radius) > SpirVal | 1 - Math.Abs(Radius) > SpirVal) bb = true;
-                if (Math.Abs(angT) > SpirVal | 1 - Math.Abs(angT) > SpirVal) rr = true;
-                if (Math.Abs(Cross1) > SpirVal | 1 - Math.Abs(Cross1) > SpirVal) gg = true;
-                if (Math.Abs(Cross2) > SpirVal | 1 - Math.Abs(Cross2) > SpirVal) kk = true;
+                if (Math.Abs(Radius) > SpirVal | 1 - Math.Abs(Radius) > SpirVal) inCircles = true;
+                if (Math.Abs(angT) > SpirVal | 1 - Math.Abs(angT) > SpirVal) inRays = true;
+                if (Math.Abs(Cross1) > SpirVal | 1 - Math.Abs(Cross1) > SpirVal) inTwistL = true;
+                if (Math.Abs(Cross2) > SpirVal | 1 - Math.Abs(Cross2) > SpirVal) inTwistR = true;
             }
 
             switch (vfR)
             {
                 case 0: ValR = Int32Util.ClampToByte((int)(vR + (vR - 1) * angT));
-                    if (rr) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR/3d + 0.5); }; break;
+                    if (inRays) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR/3d + 0.5); }; break;
                 case 1: ValR = Int32Util.ClampToByte((int)(vR + (vR - 1) * Radius));
-                    if (bb) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
+                    if (inCircles) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
                 case 2: ValR = Int32Util.ClampToByte((int)(vR + (vR - 1) * Radius * angT));
-                    if (bb | rr) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
+                    if (inCircles | inRays) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
                 case 3: ValR = Int32Util.ClampToByte((int)(vR + (vR - 1) * Cross1));
-                    if (gg) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
+                    if (inTwistL) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
                 case 4: ValR = Int32Util.ClampToByte((int)(vR + (vR - 1) * Cross2));
-                    if (kk) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
+                    if (inTwistR) R = ValR; else { if (!lines) Opacity = Opacity - (int)(ValR / 3d +0.5); }; break;
             }
             switch (vfG)
             {
                 case 0: ValG = Int32Util.ClampToByte((int)(vG + (vG - 1) * angT));
-                    if (rr) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
+                    if (inRays) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
                 case 1: ValG = Int32Util.ClampToByte((int)(vG + (vG - 1) * Radius));
-                    if (bb) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
+                    if (inCircles) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
                 case 2: ValG = Int32Util.ClampToByte((int)(vG + (vG - 1) * Radius * angT));
-                    if (bb | rr) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
+                    if (inCircles | inRays) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
                 case 3: ValG = Int32Util.ClampToByte((int)(vG + (vG - 1) * Cross1));
-                    if (gg) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
+                    if (inTwistL) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
                 case 4: ValG = Int32Util.ClampToByte((int)(vG + (vG - 1) * Cross2));
-                    if (kk) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
+                    if (inTwistR) G = ValG; else { if (!lines) Opacity = Opacity - (int)(ValG / 3d +0.5); }; break;
             }
             switch (vfB)
             {
                 case 0: ValB = Int32Util.ClampToByte((int)(vB + (vB - 1) * angT));
-                    if (rr) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
-                case 1: ValB = Int32Util.ClampToByte((int)(vB + (vB - 1) * Radius)); if (bb) B = ValB;
+                    if (inRays) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
+                case 1: ValB = Int32Util.ClampToByte((int)(vB + (vB - 1) * Radius)); if (inCircles) B = ValB;
                     else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
                 case 2: ValB = Int32Util.ClampToByte((int)(vB + (vB - 1) * Radius * angT));
-                    if (bb | rr) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
+                    if (inCircles | inRays) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
                 case 3: ValB = Int32Util.ClampToByte((int)(vB + (vB - 1) * Cross1));
-                    if (gg) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
+                    if (inTwistL) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
                 case 4: ValB = Int32Util.ClampToByte((int)(vB + (vB - 1) * Cross2));
-                    if (kk) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
+                    if (inTwistR) B = ValB; else { if (!lines) Opacity = Opacity - (int)(ValB / 3d +0.5); }; break;
             }
             if (Opacity < 0) Opacity = 0;
           return ColorBgra.FromBgra((byte)(B), (byte)G, (byte)R, (byte)(Opacity));
